@@ -1,0 +1,137 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+
+namespace CronusProUpgrade.MaxMapper
+{
+    /// <summary>
+    /// Converts MAX Mapper profiles from the old SQLite database into the new profiles file. There
+    /// is no config step here.
+    /// </summary>
+    internal class MaxMapperUpgrade
+    {
+        /// <summary>
+        /// Relative to the working directory, and the Plugins folder must already exist.
+        /// </summary>
+        private const string ProfilesPath = @"Plugins\Maxmapper.db";
+
+        private static string GetDbPath()
+        {
+            var dbPath = Program.GetCronusPath("MaxMapper.db");
+            return File.Exists(dbPath) ? dbPath : "";
+        }
+
+        /// <summary>
+        /// Any exception is only printed. A throw after the DB was deleted leaves no old or new
+        /// data.
+        /// </summary>
+        internal static void Process(bool doDelete)
+        {
+            try
+            {
+                var Profiles = new List<RemapProfile>();
+                var path = GetDbPath();
+
+                Console.WriteLine("MAX Mapper DB Conversion started...");
+                Console.WriteLine("Checking for MAX Mapper DB...");
+                // Convert database
+                if (File.Exists(path))
+                {
+                    Console.WriteLine("MAX Mapper DB Located at: {0}", path);
+                    Console.WriteLine("Attempting to open connection...");
+
+                    using (var con = new SQLiteConnection("Data Source=\"" + path + "\";Version=3;"))
+                    {
+                        con.Open();
+
+                        if ((con.State & ConnectionState.Open) != 0)
+                        {
+                            Console.WriteLine("Database opened OK!");
+
+                            using (var reader = new DataTable())
+                            {
+                                using (var cmd = new SQLiteCommand("SELECT * FROM Layouts", con))
+                                {
+                                    Console.WriteLine("Fetching Database Content...");
+
+                                    using (var rd = cmd.ExecuteReader())
+                                    {
+                                        reader.Load(rd);
+                                        // Reads the same Layouts table shape as X-Aim, but only
+                                        // rows with version 2 and a non-null blob.
+                                        Console.WriteLine("Exporting MAX Mapper Profiles...");
+                                        // Process all rows
+                                        foreach (var blob in
+                                            from row in reader.Select()
+                                            let ver = row["version"] as long? ?? 0
+                                            let layout = row["layout"] as byte[]
+                                            where ver == 2 && layout != null
+                                            select layout)
+                                        {
+                                            // Read layout info from db
+                                            using (var stream = new MemoryStream(blob))
+                                            {
+                                                // Blobs RemapProfile.FromStream cannot read return
+                                                // null and are dropped.
+                                                var layoutinfo = RemapProfile.FromStream(stream);
+                                                if (layoutinfo != null)
+                                                {
+                                                    Profiles.Add(layoutinfo);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    // Runs after the connection is disposed, and also when no profiles were found.
+                    if (doDelete)
+                        File.Delete(path);
+                    Console.WriteLine("MAX Mapper DB Export completed... Profiles discovered: {0}", Profiles.Count);
+                }
+                else
+                {
+                    Console.WriteLine("MAX Mapper DB Not Found...");
+                }
+                // End convert database
+
+                // Stop here if we don't have any profiles discovered.
+                if (Profiles.Count <= 0)
+                {
+                    // No output is written then, so an existing Maxmapper.db in Plugins is left
+                    // untouched.
+                    return;
+                }
+
+                // Start convert Maxmapper.db 
+                Console.WriteLine("Sorting Profiles alphabetically...");
+                // Sorting does not change Id values, which follow load order.
+                Profiles.Sort((l1, l2) => String.Compare(l1.Name, l2.Name, StringComparison.OrdinalIgnoreCase));
+                Console.WriteLine("Exporting to new format...");
+                var outProfiless = new List<byte>();
+                foreach (var l in Profiles)
+                {
+                    outProfiless.AddRange(l.ToByteArray());
+                }
+                if (File.Exists(ProfilesPath))
+                {
+                    File.Delete(ProfilesPath);
+                }
+                // The file is each profile's bytes back to back, with no header or count of its
+                // own.
+                File.WriteAllBytes(ProfilesPath, outProfiless.ToArray());
+                Console.WriteLine("MAX Mapper DB Conversion completed successfully!");
+                // End convert Maxmapper.db 
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("MAX Mapper DB Conversion failed with the following error:");
+                Console.WriteLine(ex);
+            }
+        }
+    }
+}
