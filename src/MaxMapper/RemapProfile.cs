@@ -78,7 +78,14 @@ namespace CronusProUpgrade.MaxMapper
                 src.ReadByte();
                 src.ReadByte();
                 for (var i = 0; i < profile.Mappings.Length; i++)
+                {
+                    // A blob that runs short of 30 mappings is dropped, as in XAimLayout.FromStream.
                     profile.Mappings[i] = ButtonMapping.FromStream(src);
+                    if (profile.Mappings[i] == null)
+                    {
+                        return null;
+                    }
+                }
                 return profile;
             }
             catch
