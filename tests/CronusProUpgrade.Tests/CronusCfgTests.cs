@@ -20,10 +20,14 @@ namespace CronusProUpgrade.Tests
             {
                 var list = new RecentFileList();
                 list.UseRegistryPersister(key);
-                foreach (var i in Enumerable.Range(0, 12).Concat(new[] { 5 }))
+                foreach (var i in Enumerable.Range(0, 12))
                 {
                     list.InsertFile("file" + i);
                 }
+                // A new list on the same key goes on from what the first one saved.
+                list = new RecentFileList();
+                list.UseRegistryPersister(key);
+                list.InsertFile("file5");
 
                 using (var regKey = Registry.CurrentUser.OpenSubKey(key))
                 {
