@@ -25,8 +25,8 @@ namespace CronusProUpgrade.MaxMapper
         }
 
         /// <summary>
-        /// Any exception is only printed. A throw after the DB was deleted leaves no old or new
-        /// data.
+        /// Any exception is only printed. The DB is deleted only once the new file is written, or
+        /// when no profiles were found.
         /// </summary>
         internal static void Process(bool doDelete)
         {
@@ -88,8 +88,9 @@ namespace CronusProUpgrade.MaxMapper
                             }
                         }
                     }
-                    // Runs after the connection is disposed, and also when no profiles were found.
-                    if (doDelete)
+                    // Runs after the connection is disposed. With profiles found, the DB is deleted
+                    // only after the new file is written.
+                    if (doDelete && Profiles.Count <= 0)
                         File.Delete(path);
                     Console.WriteLine("MAX Mapper DB Export completed... Profiles discovered: {0}", Profiles.Count);
                 }
@@ -124,6 +125,8 @@ namespace CronusProUpgrade.MaxMapper
                 // The file is each profile's bytes back to back, with no header or count of its
                 // own.
                 File.WriteAllBytes(ProfilesPath, outProfiless.ToArray());
+                if (doDelete)
+                    File.Delete(path);
                 Console.WriteLine("MAX Mapper DB Conversion completed successfully!");
                 // End convert Maxmapper.db 
             }

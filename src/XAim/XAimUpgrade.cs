@@ -101,8 +101,8 @@ namespace CronusProUpgrade.XAim
                         }
                     }
                     // Deletion runs after the connection is disposed, so the file is no longer
-                    // held open. It also runs when no layouts were found.
-                    if (doDelete)
+                    // held open. With layouts found, it waits until the new file is written.
+                    if (doDelete && layouts.Count <= 0)
                         File.Delete(path);
                     Console.WriteLine("X-Aim DB Export completed... Layouts discovered: {0}", layouts.Count);
                 }
@@ -140,6 +140,8 @@ namespace CronusProUpgrade.XAim
                 // The file is just each layout's bytes back to back, with nothing before or
                 // between them.
                 File.WriteAllBytes(LayoutsPath, outLayouts.ToArray());
+                if (doDelete)
+                    File.Delete(path);
                 Console.WriteLine("X-Aim DB Conversion completed successfully!");
                 // End convert X-Aim.db 
 

@@ -41,5 +41,22 @@ namespace CronusProUpgrade.Tests
             Assert.Equal(988, new FileInfo("Plugins/Maxmapper.db").Length);
             Assert.Equal(7684, new FileInfo("Plugins/X-Aim.db").Length);
         }
+
+        [Fact]
+        public void WhenTheNewFileCannotBeWrittenTheOldDatabasesAreKept()
+        {
+            TestData.ResetCronusDir();
+            TestData.WriteDb("MaxMapper.db", "Layouts", (2, TestData.MaxMapperBlob("Kept")));
+            TestData.WriteDb("X-Aim.db", "Layouts", (1, TestData.XAimBlob("Kept")));
+            // A folder where each new file goes makes its write fail.
+            Directory.CreateDirectory("Plugins/Maxmapper.db");
+            Directory.CreateDirectory("Plugins/X-Aim.db");
+
+            MaxMapperUpgrade.Process(true);
+            XAim.XAimUpgrade.Process(true);
+
+            Assert.True(File.Exists("MaxMapper.db"));
+            Assert.True(File.Exists("X-Aim.db"));
+        }
     }
 }
