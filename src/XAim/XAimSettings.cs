@@ -123,13 +123,14 @@ namespace CronusProUpgrade.XAim
         /// </summary>
         internal static double DoubleSetting(string setting, ref IniDataCaseInsensitive data, double defaultValue = 0, string section = null)
         {
-            if (string.IsNullOrWhiteSpace(data.Global[setting]))
+            var value = StringSetting(setting, ref data, section);
+            if (string.IsNullOrWhiteSpace(value))
             {
                 return defaultValue;
             }
 
             double result;
-            if (!double.TryParse(data.Global[setting], out result))
+            if (!double.TryParse(value, out result))
             {
                 return defaultValue;
             }
