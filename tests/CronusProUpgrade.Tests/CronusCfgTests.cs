@@ -55,6 +55,7 @@ namespace CronusProUpgrade.Tests
             Assert.Equal(7, Cfg.IntegerSetting("Text", ref data, 7, "OPTIONS"));
             Assert.Equal(@"C:\Scripts", Cfg.StringSetting("Path", ref data, "OPTIONS"));
             Assert.Equal("", Cfg.StringSetting("Missing", ref data, "OPTIONS"));
+            Assert.Equal("", Cfg.StringSetting("RF00", ref data, "RECENTFILES"));
         }
     }
 }
