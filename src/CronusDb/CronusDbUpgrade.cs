@@ -81,7 +81,7 @@ namespace CronusProUpgrade.CronusDb
                         {
                             Console.WriteLine("Database opened OK!");
 
-                            using (var reader = new DataTable())
+                            using (var table = new DataTable())
                             {
                                 // Only the row with ID 4 is read. A missing row or null slots
                                 // value throws here, so the outer catch prints it and the DB is
@@ -92,12 +92,12 @@ namespace CronusProUpgrade.CronusDb
 
                                     using (var rd = cmd.ExecuteReader())
                                     {
-                                        reader.Load(rd);
+                                        table.Load(rd);
 
                                         // Process first row (startup slot).
 
                                         Console.WriteLine("Decrypting slots blob...");
-                                        var data = DecryptBlob(reader.Select()[0]["slots"] as byte[]);
+                                        var data = DecryptBlob(table.Select()[0]["slots"] as byte[]);
 
                                         Console.WriteLine("Exporting slot data...");
                                         var dtslots = new List<CronusMemorySlot>();

@@ -32,7 +32,7 @@ namespace CronusProUpgrade.MaxMapper
         {
             try
             {
-                var Profiles = new List<RemapProfile>();
+                var profiles = new List<RemapProfile>();
                 var path = GetDbPath();
 
                 Console.WriteLine("MAX Mapper DB Conversion started...");
@@ -51,7 +51,7 @@ namespace CronusProUpgrade.MaxMapper
                         {
                             Console.WriteLine("Database opened OK!");
 
-                            using (var reader = new DataTable())
+                            using (var table = new DataTable())
                             {
                                 using (var cmd = new SQLiteCommand("SELECT * FROM Layouts", con))
                                 {
@@ -59,13 +59,13 @@ namespace CronusProUpgrade.MaxMapper
 
                                     using (var rd = cmd.ExecuteReader())
                                     {
-                                        reader.Load(rd);
+                                        table.Load(rd);
                                         // Reads the same Layouts table shape as X-Aim, but only
                                         // rows with version 2 and a non-null blob.
                                         Console.WriteLine("Exporting MAX Mapper Profiles...");
                                         // Process all rows
                                         foreach (var blob in
-                                            from row in reader.Select()
+                                            from row in table.Select()
                                             let ver = row["version"] as long? ?? 0
                                             let layout = row["layout"] as byte[]
                                             where ver == 2 && layout != null
@@ -76,10 +76,10 @@ namespace CronusProUpgrade.MaxMapper
                                             {
                                                 // Blobs RemapProfile.FromStream cannot read return
                                                 // null and are dropped.
-                                                var layoutinfo = RemapProfile.FromStream(stream);
-                                                if (layoutinfo != null)
+                                                var profile = RemapProfile.FromStream(stream);
+                                                if (profile != null)
                                                 {
-                                                    Profiles.Add(layoutinfo);
+                                                    profiles.Add(profile);
                                                 }
                                             }
                                         }
@@ -90,9 +90,9 @@ namespace CronusProUpgrade.MaxMapper
                     }
                     // Runs after the connection is disposed. With profiles found, the DB is deleted
                     // only after the new file is written.
-                    if (doDelete && Profiles.Count <= 0)
+                    if (doDelete && profiles.Count <= 0)
                         File.Delete(path);
-                    Console.WriteLine("MAX Mapper DB Export completed... Profiles discovered: {0}", Profiles.Count);
+                    Console.WriteLine("MAX Mapper DB Export completed... Profiles discovered: {0}", profiles.Count);
                 }
                 else
                 {
@@ -101,7 +101,7 @@ namespace CronusProUpgrade.MaxMapper
                 // End convert database
 
                 // Stop here if we don't have any profiles discovered.
-                if (Profiles.Count <= 0)
+                if (profiles.Count <= 0)
                 {
                     // No output is written then, so an existing Maxmapper.db in Plugins is left
                     // untouched.
@@ -111,12 +111,12 @@ namespace CronusProUpgrade.MaxMapper
                 // Start convert Maxmapper.db 
                 Console.WriteLine("Sorting Profiles alphabetically...");
                 // Sorting does not change Id values, which follow load order.
-                Profiles.Sort((l1, l2) => String.Compare(l1.Name, l2.Name, StringComparison.OrdinalIgnoreCase));
+                profiles.Sort((l1, l2) => String.Compare(l1.Name, l2.Name, StringComparison.OrdinalIgnoreCase));
                 Console.WriteLine("Exporting to new format...");
-                var outProfiless = new List<byte>();
-                foreach (var l in Profiles)
+                var outProfiles = new List<byte>();
+                foreach (var l in profiles)
                 {
-                    outProfiless.AddRange(l.ToByteArray());
+                    outProfiles.AddRange(l.ToByteArray());
                 }
                 if (File.Exists(ProfilesPath))
                 {
@@ -124,7 +124,7 @@ namespace CronusProUpgrade.MaxMapper
                 }
                 // The file is each profile's bytes back to back, with no header or count of its
                 // own.
-                File.WriteAllBytes(ProfilesPath, outProfiless.ToArray());
+                File.WriteAllBytes(ProfilesPath, outProfiles.ToArray());
                 if (doDelete)
                     File.Delete(path);
                 Console.WriteLine("MAX Mapper DB Conversion completed successfully!");

@@ -62,7 +62,7 @@ namespace CronusProUpgrade.XAim
                         {
                             Console.WriteLine("Database opened OK!");
 
-                            using (var reader = new DataTable())
+                            using (var table = new DataTable())
                             {
                                 using (var cmd = new SQLiteCommand("SELECT * FROM Layouts", con))
                                 {
@@ -70,14 +70,14 @@ namespace CronusProUpgrade.XAim
 
                                     using (var rd = cmd.ExecuteReader())
                                     {
-                                        reader.Load(rd);
+                                        table.Load(rd);
                                         // Only rows with version 1 and a non-null layout blob are
                                         // read. A missing or non-integer version counts as 0 and
                                         // is skipped.
                                         Console.WriteLine("Exporting X-Aim Layouts...");
                                         // Process all rows
                                         foreach (var blob in
-                                            from row in reader.Select()
+                                            from row in table.Select()
                                             let ver = row["version"] as long? ?? 0
                                             let layout = row["layout"] as byte[]
                                             where ver == 1 && layout != null
