@@ -67,7 +67,7 @@ namespace CronusProUpgrade
                 {
                     var buffer = new byte[4096];
                     int read;
-                    while ((read = stream.Read(buffer, 0, 4096)) > 0)
+                    while ((read = stream.Read(buffer, 0, buffer.Length)) > 0)
                     {
                         fs.Write(buffer, 0, read);
                     }

@@ -144,11 +144,11 @@ namespace CronusProUpgrade.CronusDb
                                             // becomes (0, 5), (1, 10).
                                             if (dtslot.IsGamepack)
                                             {
-                                                (new SlotRecall(GetGamePackConfig(dtslot.GamePackConfigIniData), dtslot.GamePackConfigData.Select<short, KeyValuePair<int,int>>((t, i) => new KeyValuePair<int, int>(i, t)).ToArray(), dtslot.GamepackInstructions, dtslot)).Save();
+                                                new SlotRecall(GetGamePackConfig(dtslot.GamePackConfigIniData), dtslot.GamePackConfigData.Select((t, i) => new KeyValuePair<int, int>(i, t)).ToArray(), dtslot.GamepackInstructions, dtslot).Save();
                                             }
                                             else
                                             {
-                                                (new SlotRecall(null, null, null, dtslot)).Save();
+                                                new SlotRecall(null, null, null, dtslot).Save();
                                             }
                                         }
                                     }

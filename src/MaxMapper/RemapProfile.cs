@@ -113,8 +113,8 @@ namespace CronusProUpgrade.MaxMapper
             data.AddRange(bytes);
             data.Add((byte) Console);
             data.Add((byte) Controller);
-            data.Add((byte) 0);
-            data.Add((byte) 0);
+            data.Add(0);
+            data.Add(0);
             foreach (var mapping in Mappings)
             {
                 data.AddRange(mapping.GetBytes());

@@ -50,7 +50,7 @@ namespace CronusProUpgrade.XAim
 
             if (flag == value && flag == 0)
             {
-                return new ButtonMappingData(-1, value);
+                return new ButtonMappingData((int)InputFlags.NotSet, value);
             }
 
             return new ButtonMappingData(flag, value);

@@ -99,7 +99,7 @@ namespace CronusProUpgrade.XAim
                     nameStr = nameStr.Remove(nameStr.IndexOf('\0'));
                 }
 
-                var outputConsole = (OutputConsoleType)(byte)src.ReadByte();
+                var outputConsole = (OutputConsoleType)src.ReadByte();
 
                 // The buffer is reused for the GPC file name, which has the same 256-byte layout.
                 if (src.Read(name, 0, name.Length) != name.Length)
