@@ -83,21 +83,21 @@ namespace CronusProUpgrade.CronusCfg {
         /// Missing, blank or non-numeric values give defaultValue.
         /// </summary>
         internal static int IntegerSetting(string setting, ref IniDataCaseInsensitive data, int defaultValue = 0, string section = null) {
-            var tmp = StringSetting(setting, ref data, section);
-            if(string.IsNullOrWhiteSpace(tmp)) {
+            var value = StringSetting(setting, ref data, section);
+            if(string.IsNullOrWhiteSpace(value)) {
                 return defaultValue;
             }
-            int iRet; // Holder for the parsed integer value
-            if(!int.TryParse(tmp, out iRet)) {
+            int result;
+            if(!int.TryParse(value, out result)) {
                 return defaultValue;
             }
-            return iRet;
+            return result;
         }
 
         internal static string StringSetting(string setting, ref IniDataCaseInsensitive data, string section = null) {
-            var tmp = section != null ? data[section][setting] : data.Global[setting];
+            var value = section != null ? data[section][setting] : data.Global[setting];
             // Returns the trimmed value, or "" for a null or whitespace value.
-            return string.IsNullOrWhiteSpace(tmp) ? "" : tmp.Trim();
+            return string.IsNullOrWhiteSpace(value) ? "" : value.Trim();
         }
 
         private static string GetCfgPath() {

@@ -143,19 +143,19 @@ namespace CronusProUpgrade.XAim
         /// </summary>
         internal static int IntegerSetting(string setting, ref IniDataCaseInsensitive data, int defaultValue = 0, string section = null)
         {
-            var result = StringSetting(setting, ref data, section);
-            if (string.IsNullOrWhiteSpace(result))
+            var value = StringSetting(setting, ref data, section);
+            if (string.IsNullOrWhiteSpace(value))
             {
                 return defaultValue;
             }
 
-            int output;
-            if (!int.TryParse(result, out output))
+            int result;
+            if (!int.TryParse(value, out result))
             {
                 return defaultValue;
             }
 
-            return output;
+            return result;
         }
 
         /// <summary>
